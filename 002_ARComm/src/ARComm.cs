@@ -102,9 +102,8 @@ namespace ARComm
 
                         if (m_serialPort.IsOpen == false)
                         {
-                            // An exception from Open on any one port jumps to the catch below and
-                            // ends the whole scan with false. The remaining ports are not tried.
-                            m_serialPort.Open();
+                            // A port that fails to open is reported below and the scan goes on.
+                            try { m_serialPort.Open(); } catch { }
                         }
 
                         if ((m_serialPort != null) && m_serialPort.IsOpen)
@@ -282,7 +281,7 @@ namespace ARComm
         const byte ENABLE_TOUCH_CMD = 0x12;
         const byte DISABLE_TOUCH_CMD = 0x13;
         const byte CALIBRATION_CMD = 0x14;
-        const byte READ_FW_CMD = 0x10;
+        internal const byte READ_FW_CMD = 0x10;
 
 
 
@@ -549,7 +548,26 @@ namespace ARComm
             RS232USART = 4,
             DIGITIZER = 5,
             MOUSE = 6,      // Interrupt EP 1 and 2
-            UNKNOWN = 7
+            UNKNOWN = 7,
+            ERROR = UNKNOWN,
+            DIGITIZER_MODE = DIGITIZER,
+            MOUSE_MODE = MOUSE,
+            HID_DOWNLOAD_MODE = HID,
+            HID_BOOT_MODE = 8
+        }
+
+        // which pass of a file a progress report is for
+        public enum DOWNLOAD_SECTION
+        {
+            ERASE_WRITE,
+            VERIFY
+        }
+
+        public enum DOWNLOAD_STATUS
+        {
+            UPDATE_IN_PROGRESS,
+            UPDATE_COMPLETE,
+            UPDATE_FAILURE
         }
 
         //comm types active
@@ -880,8 +898,7 @@ namespace ARComm
                             (m_read_data[3] == EEPROM_READ_REQ))
                         {
                             // ret_val turns true only when byte EEPROM_SIZE - 1 (index 255) has
-                            // been stored. If any earlier segment failed, the final result can
-                            // still be true as long as the last segment succeeds.
+                            // been stored. A failed segment stops the loop, as in WriteEEPROM.
                             for (int j = 0; j < buffer_out[5]; ++j)
                             {
                                 p_ee_array[j + (i * 8)] = m_read_data[j + 4];
@@ -896,11 +913,13 @@ namespace ARComm
                         else
                         {
                             display_error_string("Error C-142, reading data in ReadEEPROM");
+                            break;
                         }
                     }
                     else
                     {
                         display_error_string("Error C-143, sending data in ReadEEPROM");
+                        break;
                     }
                 }
             }
