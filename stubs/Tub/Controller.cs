@@ -91,7 +91,7 @@ namespace Tub
                 }
                 else
                 {
-                    int address = (p[3] << 16) | (p[4] << 8) | p[5];
+                    int address = p.Length >= 6 ? (p[3] << 16) | (p[4] << 8) | p[5] : 0;
                     switch (cmd)
                     {
                         case 0xF2:
