@@ -320,16 +320,21 @@ namespace ARComm
 
         /// <summary>
         /// Sends a command and waits for its reply: the 4-byte header (sync, count, status,
-        /// echoed command) and p_data_count data bytes. True on a success reply.
+        /// echoed command) and p_data_count data bytes. True on a success reply. IO.SendData
+        /// only speaks in HID and serial modes; p_usb_link writes to the open USB link in any mode.
         /// </summary>
-        private static bool send_command(byte p_byte_count, ref byte[] p_data, uint p_data_count)
+        internal static bool send_command(byte p_byte_count, ref byte[] p_data, uint p_data_count, bool p_usb_link = false)
         {
             string status_str = "";
 
             IO.clear_read_buffer();
             IO.m_expected_byte_count = 4 + p_data_count;
             IO.m_data_is_ready.Reset();
-            if (IO.SendData(p_byte_count, ref p_data, ref status_str))
+            if (p_usb_link)
+            {
+                Tub.USBRead.Clear_Read_FIFO();
+            }
+            if (p_usb_link ? Tub.USBWrite.write_N_bytes_to_device(ref p_data, p_byte_count) : IO.SendData(p_byte_count, ref p_data, ref status_str))
             {
                 IO.m_data_is_ready.WaitOne(200, false);
 
