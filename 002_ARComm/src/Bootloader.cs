@@ -57,7 +57,7 @@ namespace ARComm
         {
             string file_name = p_file_name;
             byte[] mode_codes = { TEMPORARY_BOOT_MODULE, LOWER_APPLICATION, UPPER_APPLICATION };
-            string[] file_names = new string[3];
+            string[] file_names = null;
             SortedDictionary<int, byte>[] images = new SortedDictionary<int, byte>[3];
             string version = "";
             byte maj_version = 0;

@@ -34,19 +34,18 @@ namespace Dundas.Gauges.WinControl
         {
             XmlDocument document = new XmlDocument();
             document.Load(p_stream);
-            apply(document.DocumentElement, m_container);
+            string[] content = SerializableContent.Split(',').Select(s => s.Trim()).ToArray();
+            apply(document.DocumentElement, m_container, content);
             m_container.Invalidate();
         }
 
-        private void apply(XmlElement p_element, object p_target)
+        private void apply(XmlElement p_element, object p_target, string[] p_content)
         {
-            string[] content = SerializableContent.Split(',').Select(s => s.Trim()).ToArray();
-
             foreach (XmlAttribute attribute in p_element.Attributes)
             {
                 PropertyInfo property = p_target.GetType().GetProperty(attribute.Name);
                 if (property != null && property.CanWrite &&
-                    (content.Contains("*." + attribute.Name) || content.Contains(p_element.Name + "." + attribute.Name)))
+                    (p_content.Contains("*." + attribute.Name) || p_content.Contains(p_element.Name + "." + attribute.Name)))
                 {
                     // colours read as "A, R, G, B", "R, G, B" or a name
                     property.SetValue(p_target, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(attribute.Value));
@@ -62,7 +61,7 @@ namespace Dundas.Gauges.WinControl
                 {
                     if (value != null)
                     {
-                        apply(child, value);
+                        apply(child, value, p_content);
                     }
                     continue;
                 }
@@ -74,7 +73,7 @@ namespace Dundas.Gauges.WinControl
                     {
                         if (all || item.Name == item_element.GetAttribute("Name"))
                         {
-                            apply(item_element, item);
+                            apply(item_element, item, p_content);
                         }
                     }
                 }
