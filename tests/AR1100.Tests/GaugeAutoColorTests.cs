@@ -30,6 +30,8 @@ namespace AR1100.Tests
                 Assert.Equal(Color.Silver, linear.BackFrame.FrameGradientEndColor);
                 Assert.Equal(Color.FromArgb(128, 255, 255, 255), linear.Scales["Default"].FillColor);
             });
+            // later loads of saved gauge state are not run as templates
+            Assert.False(gauges.Serializer.TemplateMode);
         }
 
         [Fact]

@@ -125,7 +125,8 @@ namespace Dundas.Gauges.Utilities
         /// <param name="theme">Color theme</param>
         public static void AutoColor(Dundas.Gauges.WinControl.GaugeContainer gauge, GaugeType gaugeType, GaugeColorTheme theme)
         {
-            // set template mode
+            // set template mode, restored with the serializable content below
+            bool savedTemplateMode = gauge.Serializer.TemplateMode;
             gauge.Serializer.TemplateMode = true;
 
             // save serializable content to allow other properties changes 
@@ -235,8 +236,9 @@ namespace Dundas.Gauges.Utilities
                     break;
             }
 
-            // restore serializable content
+            // restore serializable content and template mode
             gauge.Serializer.SerializableContent = savedSerializableContent;
+            gauge.Serializer.TemplateMode = savedTemplateMode;
         }
 
         /// <summary>
