@@ -43,7 +43,8 @@ namespace ARComm
 
                     if (m_serialPort.IsOpen == false)
                     {
-                        m_serialPort.Open();
+                        // A port that fails to open is reported below and the scan goes on.
+                        try { m_serialPort.Open(); } catch { }
                     }
 
                     if ((m_serialPort != null) && m_serialPort.IsOpen)
@@ -93,9 +94,9 @@ namespace ARComm
                             m_serialPort.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(Handle_Serial_Event_Data);
                         }
 
-                        // The port name is stored before opening it, so the error message in the
-                        // catch names the port that failed. The name also becomes the first one
-                        // tried on the next call.
+                        // The port name is stored before opening it, so the error messages name
+                        // the port that failed. The name also becomes the first one tried on the
+                        // next call.
                         m_last_comm_port = port;
 
                         m_serialPort = new System.IO.Ports.SerialPort(m_last_comm_port, m_default_baud_rate, System.IO.Ports.Parity.None, 8, System.IO.Ports.StopBits.One);
@@ -153,6 +154,13 @@ namespace ARComm
             if (ret_val == false)
             {
                 IO.m_CommMode = IO.COMM_MODE.UNKNOWN;
+
+                // no AR1100 answered, so the last port tried is not kept open
+                if (m_serialPort != null)
+                {
+                    m_serialPort.Close();
+                    m_serialPort.DataReceived -= new System.IO.Ports.SerialDataReceivedEventHandler(Handle_Serial_Event_Data);
+                }
             }
 
             return ret_val;
@@ -210,7 +218,9 @@ namespace ARComm
                 return;
             }
 
-            if (m_serialPort.Read(data_in, 0, bytes_in_buffer) == 0)
+            // Read may return fewer bytes than BytesToRead reported; only those are passed on.
+            bytes_in_buffer = m_serialPort.Read(data_in, 0, bytes_in_buffer);
+            if (bytes_in_buffer == 0)
             {
                              
                 return;
@@ -456,8 +466,9 @@ namespace ARComm
                         break;
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
+                display_error_string(string.Format("Error '{0}' sending data in SendData", ex.Message));
             }
 
             return ret_val;
@@ -715,9 +726,11 @@ namespace ARComm
                 // convert the delimiter string to char[]
                 char[] Delimiter = delimiter_str.ToCharArray();
 
+                System.IO.StreamReader file = null;
+
                 try
                 {
-                    System.IO.StreamReader file = System.IO.File.OpenText(p_file_name);
+                    file = System.IO.File.OpenText(p_file_name);
 
                     while (file.Peek() >= 0)
                     {
@@ -733,8 +746,8 @@ namespace ARComm
 
                             if (strSplit[index] != "" && array_index < EEPROM_SIZE)
                             {
-                                // A token that is not valid hex throws, and the catch then reports
-                                // the error and returns false.
+                                // A token that is not valid hex throws, and the catch then closes
+                                // the file, reports the error and returns false.
                                 p_ee_array[array_index++] = Convert.ToByte(strSplit[index], 16);
                             }
                         }
@@ -752,6 +765,11 @@ namespace ARComm
                 }
                 catch (System.Exception ex)
                 {
+                    if (file != null)
+                    {
+                        file.Close();
+                    }
+
                     string_val = string.Format("Error '{0}' trying to open file '{1}'.", ex, p_file_name);
                     display_error_string(string_val);
                 }
@@ -780,23 +798,25 @@ namespace ARComm
 
             try
             {
-                f = System.IO.File.CreateText(p_file_name);
-
-                for (int i = 0; i < 16; ++i)
+                // the writer is closed on a failed write as well
+                using (f = System.IO.File.CreateText(p_file_name))
                 {
-                    line = "";
-
-                    for (int j = 0; j < 16; ++j)
+                    for (int i = 0; i < 16; ++i)
                     {
-                        string str = string.Format("{0:X2}, ", p_ee_array[index++]);
-                        line += str;
+                        line = "";
+
+                        for (int j = 0; j < 16; ++j)
+                        {
+                            string str = string.Format("{0:X2}, ", p_ee_array[index++]);
+                            line += str;
+                        }
+
+                        f.WriteLine(line);
                     }
 
-                    f.WriteLine(line);
+                    f.Flush();
+                    f.Close();
                 }
-
-                f.Flush();
-                f.Close();
 
                 ret_val = true;
             }
@@ -875,9 +895,8 @@ namespace ARComm
                         {
                             case COMM_MODE.HID:
                                 {
-                                    // The wait result is ignored. On a 200 ms timeout the buffer
-                                    // is still zeroed, so byte 0 is not m_SYNC and the check below
-                                    // fails.
+                                    // The wait result is ignored. The check below fails unless the
+                                    // whole reply has arrived.
                                     m_data_is_ready.WaitOne(200, false);
                                 }
                                 break;
@@ -893,7 +912,8 @@ namespace ARComm
                                 break;
                         }
 
-                        if ((m_read_data[0] == m_SYNC) &&
+                        if ((m_listen_byte_count >= m_expected_byte_count) &&
+                            (m_read_data[0] == m_SYNC) &&
                             (m_read_data[2] == m_SUCCESS) &&
                             (m_read_data[3] == EEPROM_READ_REQ))
                         {

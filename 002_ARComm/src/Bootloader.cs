@@ -320,7 +320,7 @@ namespace ARComm
 
         /// <summary>
         /// Sends a command and waits for its reply: the 4-byte header (sync, count, status,
-        /// echoed command) and p_data_count data bytes. True on a success reply. IO.SendData
+        /// echoed command) and p_data_count data bytes. True on a whole success reply. IO.SendData
         /// only speaks in HID and serial modes; p_usb_link writes to the open USB link in any mode.
         /// </summary>
         internal static bool send_command(byte p_byte_count, ref byte[] p_data, uint p_data_count, bool p_usb_link = false)
@@ -338,7 +338,8 @@ namespace ARComm
             {
                 IO.m_data_is_ready.WaitOne(200, false);
 
-                return (IO.m_read_data[0] == IO.m_SYNC) &&
+                return (IO.m_listen_byte_count >= IO.m_expected_byte_count) &&
+                       (IO.m_read_data[0] == IO.m_SYNC) &&
                        (IO.m_read_data[2] == IO.m_SUCCESS) &&
                        (IO.m_read_data[3] == p_data[2]);
             }
