@@ -18,7 +18,7 @@ namespace AR1100_Download
     public delegate void thread_update_filename_label(string p_text);
 
     /// <summary>
-    /// Callback with no arguments, used once the DLL has been initialized.
+    /// Callback with no arguments that looks for the AR1100 (Form1.initializeDLL).
     /// </summary>
-    public delegate void thread_initializedDLL();
+    public delegate void thread_initializeDLL();
 }

@@ -29,7 +29,7 @@ namespace AR1100_Download
         /// </summary>
         public static thread_set_state m_thread_set_state = null;
         public static thread_refresh_gauge m_thread_refresh_gauge = null;
-        public static thread_initializedDLL m_thread_initializedDLL = null;
+        public static thread_initializeDLL m_thread_initializeDLL = null;
         public static thread_update_status_label m_thread_update_status_label = null;
         public static thread_update_filename_label m_thread_update_filename_label = null;
         public static thread_change_button_state m_thread_change_button_state = null;
@@ -500,7 +500,7 @@ namespace AR1100_Download
             IO.DownloadStatusAvailable += new IO.DownloadStatus(IO_DownloadStatusAvailable);
 
             m_thread_refresh_gauge = new thread_refresh_gauge(refresh_gauge);
-            m_thread_initializedDLL = new thread_initializedDLL(initializeDLL);
+            m_thread_initializeDLL = new thread_initializeDLL(initializeDLL);
             m_thread_update_status_label = new thread_update_status_label(update_status_label);
             m_thread_update_filename_label = new thread_update_filename_label(update_filename_label);
             m_thread_change_button_state = new thread_change_button_state(change_enable_states_of_buttons);
@@ -526,7 +526,7 @@ namespace AR1100_Download
 
             // The delegate is run asynchronously so Load can return and the form can appear first.
             // initializeDLL then marshals itself back onto the UI thread through Invoke.
-            m_thread_initializedDLL.BeginInvoke(null, null); 
+            m_thread_initializeDLL.BeginInvoke(null, null); 
         }
 
         private void IO_DownloadStatusAvailable(int p_status_index, string p_filename)
@@ -600,7 +600,7 @@ namespace AR1100_Download
             //and replugged back in.
             if (this.InvokeRequired)
             {
-                Invoke(new thread_initializedDLL(initializeDLL), new object[] { });
+                Invoke(new thread_initializeDLL(initializeDLL), new object[] { });
                 return;
             }
 
