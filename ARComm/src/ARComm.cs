@@ -321,11 +321,7 @@ namespace ARComm
         /// </summary>
         private static void format_time(ref string p_time_str)
         {
-            DateTime m_time;
-            m_time = DateTime.Now;
-            
-            p_time_str = m_time.ToLongTimeString();
-            p_time_str = p_time_str + "  ";
+            p_time_str = DateTime.Now.ToLongTimeString() + "  ";
         }
 
         internal static void display_error_string(string p_err_str)
@@ -427,7 +423,7 @@ namespace ARComm
                             // The USB read FIFO is emptied before the write for the same reason,
                             // so only the reply to this command is collected.
                             Tub.USBRead.Clear_Read_FIFO();
-                            if (Tub.USBWrite.write_N_bytes_to_device(ref p_data, (uint)p_byte_count))
+                            if (Tub.USBWrite.write_N_bytes_to_device(ref p_data, p_byte_count))
                             {
                                 ret_val = true;
                             }
@@ -660,19 +656,19 @@ namespace ARComm
 
             int success_val = (int)COMM_MODE.UNKNOWN;
 
-            UInt16 p_PID = 0;
+            UInt16 found_PID = 0;
 
-            if (Tub.Device.Initialize_TUB(1240, 0x0C03, ref p_PID)) // digitizer mode
+            if (Tub.Device.Initialize_TUB(1240, 0x0C03, ref found_PID)) // digitizer mode
             {
                 success_val = (int)COMM_MODE.DIGITIZER;
                 m_CommMode = COMM_MODE.DIGITIZER;
             }
-            else if (Tub.Device.Initialize_TUB(1240, 0x0C01, ref p_PID)) // HID mode
+            else if (Tub.Device.Initialize_TUB(1240, 0x0C01, ref found_PID)) // HID mode
             {
                 success_val = (int)COMM_MODE.HID;
                 m_CommMode = COMM_MODE.HID;
             }
-            else if (Tub.Device.Initialize_TUB(1240, 0x0C02, ref p_PID)) // MOUSE mode
+            else if (Tub.Device.Initialize_TUB(1240, 0x0C02, ref found_PID)) // MOUSE mode
             {
                 success_val = (int)COMM_MODE.MOUSE;
                 m_CommMode = COMM_MODE.MOUSE;
