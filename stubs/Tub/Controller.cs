@@ -35,7 +35,7 @@ namespace Tub
         public static void Reset(string p_state)
         {
             Plugged = p_state != "none";
-            ProductId = (UInt16)(p_state == "hid" ? 0x0C01 : p_state == "mouse" ? 0x0C02 : 0x0C03);
+            ProductId = (UInt16)(p_state == "hid" ? HID_PID : p_state == "mouse" ? 0x0C02 : 0x0C03);
             InBootLoader = false;
             ModeCode = 0;
             TouchEnabled = true;
